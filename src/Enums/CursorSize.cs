@@ -1,0 +1,13 @@
+namespace CydeTra.Enums
+{
+    public enum CursorSize
+    {
+        Normal,
+
+        Large,
+
+        ExtraLarge,
+
+        Small
+    }
+}

@@ -1,0 +1,10 @@
+namespace CydeTra.Services
+{
+    public enum ImageSourceType
+    {
+        Url,
+        FileSystem,
+        Base64,
+        Unknown
+    }
+}

@@ -1,0 +1,70 @@
+using System;
+using System.ComponentModel;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+
+namespace CydeTra.Services
+{
+    // https://stackoverflow.com/a/05957293
+    // http://www.pinvoke.net/default.aspx/user32.sendmessage
+    static class UnsafeNative
+    {
+        public const int WM_COPYDATA = 0x4a;
+        [DllImport("user32.dll")]
+        public static extern bool SetForegroundWindow(IntPtr hWnd);
+
+        [DllImport("User32.dll")]
+        static extern int SendMessage(IntPtr hWnd, int Msg, IntPtr wParam, ref COPYDATASTRUCT lParam);
+
+        [DllImport("user32.dll")]
+        public static extern bool SetSystemCursor(IntPtr hCursor, uint id);
+
+        /// <summary>
+        /// Receives text data sent from the web
+        /// </summary>
+        /// <param name="message"></param>
+        /// <param name="lParam"></param>
+        /// <returns></returns>
+        public static string GetMessage(int message, IntPtr lParam)
+        {
+            if (message != WM_COPYDATA) return null;
+
+            try
+            {
+                var data = (COPYDATASTRUCT)Marshal.PtrToStructure(lParam, typeof(COPYDATASTRUCT));
+                return string.Copy(data.lpData);
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        public static void SendMessage(IntPtr hwnd, string message)
+        {
+            byte[] sarr = System.Text.Encoding.Unicode.GetBytes(message);
+            int len = sarr.Length;
+            COPYDATASTRUCT cds = new COPYDATASTRUCT
+            {
+                dwData = IntPtr.Zero,
+                lpData = message,
+                cbData = len + 1
+            };
+            var r = SendMessage(hwnd, WM_COPYDATA, IntPtr.Zero, ref cds);
+            if (r != 0)
+            {
+                MessageBox.Show(Marshal.GetLastWin32Error().ToString());
+                throw new Win32Exception(Marshal.GetLastWin32Error());
+            }
+        }
+
+        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Auto)]
+        struct COPYDATASTRUCT
+        {
+            public IntPtr dwData;
+            public int cbData;
+            [MarshalAs(UnmanagedType.LPWStr)]
+            public string lpData;
+        }
+    }
+}
