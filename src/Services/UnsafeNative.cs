@@ -10,6 +10,12 @@ namespace CydeTra.Services
     static class UnsafeNative
     {
         public const int WM_COPYDATA = 0x4a;
+        public const uint IDC_ARROW = 32512;
+        public const uint IDC_HAND = 32649;
+        public const uint SPI_SETCURSORS = 0x57;
+        public const uint SPIF_UPDATEINIFILE = 0x01;
+        public const uint SPIF_SENDCHANGE = 0x02;
+
         [DllImport("user32.dll")]
         public static extern bool SetForegroundWindow(IntPtr hWnd);
 
@@ -18,6 +24,21 @@ namespace CydeTra.Services
 
         [DllImport("user32.dll")]
         public static extern bool SetSystemCursor(IntPtr hCursor, uint id);
+
+        [DllImport("user32.dll")]
+        public static extern bool SystemParametersInfo(uint uiAction, uint uiParam, IntPtr pvParam, uint fWinIni);
+
+        [DllImport("user32.dll")]
+        public static extern bool GetIconInfo(IntPtr hIcon, out ICONINFO piconinfo);
+
+        [DllImport("user32.dll")]
+        public static extern IntPtr CreateIconIndirect(ref ICONINFO piconinfo);
+
+        [DllImport("user32.dll")]
+        public static extern bool DestroyIcon(IntPtr hIcon);
+
+        [DllImport("gdi32.dll")]
+        public static extern bool DeleteObject(IntPtr hObject);
 
         /// <summary>
         /// Receives text data sent from the web
@@ -56,6 +77,16 @@ namespace CydeTra.Services
                 MessageBox.Show(Marshal.GetLastWin32Error().ToString());
                 throw new Win32Exception(Marshal.GetLastWin32Error());
             }
+        }
+
+        [StructLayout(LayoutKind.Sequential)]
+        public struct ICONINFO
+        {
+            public bool fIcon;
+            public int xHotspot;
+            public int yHotspot;
+            public IntPtr hbmMask;
+            public IntPtr hbmColor;
         }
 
         [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Auto)]

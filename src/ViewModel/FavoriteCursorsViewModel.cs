@@ -3,8 +3,7 @@ using CydeTra.Views;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
-using Microsoft.Practices.ServiceLocation;
-using Notifications.Wpf;
+using CommonServiceLocator;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -308,7 +307,7 @@ namespace CydeTra.ViewModel
         {
             get
             {
-                return TotalPages == 1;
+                return TotalPages > 1;
             }
         }
     }

@@ -4,7 +4,7 @@ using CydeTra.Views;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Newtonsoft.Json;
 using SQLiteNetExtensions.Extensions;
 using System;

@@ -4,7 +4,7 @@ using GalaSoft.MvvmLight.Command;
 using CydeTra.Views;
 using System.Windows.Forms;
 using System;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using CydeTra.Models;
 using System.Diagnostics;
 using CydeTra.Services;
@@ -170,6 +170,28 @@ namespace CydeTra.ViewModel
 
             // Подписываемся на сообщения
             Messenger.Default.Register<NotificationMessage>(this, OnNotificationReceived);
+            Messenger.Default.Register<NotificationMessage<Pack>>(this, OnPackMessageReceived);
+        }
+
+        private void OnPackMessageReceived(NotificationMessage<Pack> message)
+        {
+            var database = ServiceLocator.Current.GetInstance<CCDataBase>().database;
+            Pack pack = message.Content;
+            if (message.Notification == "ApplyPackCommand")
+            {
+                registryService.SetCydeTra(storageService.LoadPack(pack.Path, true).Pack.Cursors.Normal);
+                registryService.SetDefaultCursor();
+                ServiceLocator.Current.GetInstance<HomeViewModel>().setDefaultCursorPack();
+                pack.IsActive = true;
+                database.Update(pack);
+            }
+            else if (message.Notification == "DeletePackCommand")
+            {
+                storageService.DeletePackFromFolder(pack.Path);
+                database.Delete<Pack>(pack.Id);
+                ServiceLocator.Current.GetInstance<HomeViewModel>().CollectionFilling();
+                Messenger.Default.Send(new NotificationMessage("PackUpdated"));
+            }
         }
 
         private void OnNotificationReceived(NotificationMessage message)

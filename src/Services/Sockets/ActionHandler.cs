@@ -7,7 +7,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using CydeTra.Models;
 using CydeTra.Services;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using CydeTra.ViewModel;
 using CydeTra.Views;
 using System.Linq;

@@ -1,16 +1,13 @@
 using CydeTra.Models;
-using CydeTra.Models.ExportModel;
 using CydeTra.Services.CursorCreator;
-using CydeTra.Services.IconToImageService;
-using CydeTra.Services.SaveImageHelper;
-using CydeTra.Services.Sockets.ActionHandlers;
 using CydeTra.ViewModel;
 using CydeTra.Views;
 using GalaSoft.MvvmLight.Ioc;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Svg.Skia;
+using SQLiteNetExtensions.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -37,6 +34,7 @@ namespace CydeTra.Services.Sockets
         {
             _server = server;
             _handler = new ActionHandler();
+            OriginValidator = origin => AllowedOrigins.Contains(origin);
         }
 
         protected override void OnOpen()

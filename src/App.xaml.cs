@@ -1,0 +1,74 @@
+/*
+ * The program's start, one instance only. A second start hands its arguments to the running
+ * program and ends; the first builds the view model locator, starts the socket server, imports the
+ * pack folders and shows the main window.
+ */
+using CommonServiceLocator;
+using CydeTra.Services;
+using CydeTra.Services.Sockets;
+using CydeTra.ViewModel;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Net;
+using System.Threading;
+using System.Windows;
+using WebSocketSharp.Server;
+
+namespace CydeTra
+{
+    public partial class App : Application, ISingleInstanceApp
+    {
+        /// <summary>
+        /// The socket server listens on ws://127.0.0.1:SocketPort/SocketPath for the cursor web site.
+        /// </summary>
+        public const int SocketPort = 7890;
+        public const string SocketPath = "/cydetra";
+
+        private Mutex _instanceMutex;
+        private WebSocketServer _server;
+
+        protected override void OnStartup(StartupEventArgs e)
+        {
+            _instanceMutex = new Mutex(true, "CydeTra.SingleInstance", out bool isFirstInstance);
+            if (!isFirstInstance)
+            {
+                var current = Process.GetCurrentProcess();
+                var running = Process.GetProcessesByName(current.ProcessName).FirstOrDefault(process => process.Id != current.Id);
+                if (running != null)
+                {
+                    UnsafeNative.SendMessage(running.MainWindowHandle, string.Join(" ", e.Args));
+                }
+                Shutdown();
+                return;
+            }
+            base.OnStartup(e);
+
+            Resources.Add("Locator", new ViewModelLocator());
+
+            _server = new WebSocketServer(IPAddress.Loopback, SocketPort);
+            _server.AddWebSocketService(SocketPath, () => new MyWebSocket(_server));
+            _server.Start();
+
+            ServiceLocator.Current.GetInstance<HomeViewModel>().RefillDataAll();
+
+            MainWindow = new MainWindow();
+            MainWindow.Show();
+        }
+
+        protected override void OnExit(ExitEventArgs e)
+        {
+            _server?.Stop();
+            base.OnExit(e);
+        }
+
+        /// <summary>
+        /// A second start's arguments arrived: the running program comes forward.
+        /// </summary>
+        public bool SignalExternalCommandLineArgs(IList<string> args)
+        {
+            ((MainWindow)MainWindow).RestoreFromTray();
+            return true;
+        }
+    }
+}
