@@ -122,7 +122,11 @@ namespace CydeTra.ViewModel
                     File.Copy(image, png, true);
                 }
                 string cursor = folder + Roles[i].Name + ".cur";
-                CreateCursor.Create(png, cursor, "0,0", 0, 0);
+                // CreateCursor refuses an image that is not a square PNG: that role stays the system's.
+                if (!CreateCursor.Create(png, cursor, "0,0", 0, 0))
+                {
+                    continue;
+                }
                 Roles[i].SetValue(pack.Cursors.Normal, cursor);
 
                 if (Roles[i].Name == nameof(CursorType.Arrow))
