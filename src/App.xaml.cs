@@ -1,7 +1,7 @@
 /*
- * The program's start, one instance only. A second start hands its arguments to the running
- * program and ends; the first builds the view model locator, starts the socket server, imports the
- * pack folders and shows the main window.
+ * The program's start, one instance only. App.xaml builds the view model locator. A second start
+ * hands its arguments to the running program and ends; the first starts the socket server, imports
+ * the pack folders and shows the main window.
  */
 using CommonServiceLocator;
 using CydeTra.Services;
@@ -43,8 +43,6 @@ namespace CydeTra
                 return;
             }
             base.OnStartup(e);
-
-            Resources.Add("Locator", new ViewModelLocator());
 
             _server = new WebSocketServer(IPAddress.Loopback, SocketPort);
             _server.AddWebSocketService(SocketPath, () => new MyWebSocket(_server));
