@@ -66,7 +66,8 @@ namespace CydeTra.ViewModel
             {
                 var cursor = cursorInfo?.Pack.Cursors?.Normal == null ? null : (string)Roles[i].GetValue(cursorInfo.Pack.Cursors.Normal);
                 // The image that a cursor was made from lies beside it as a .png.
-                SetImage(CursorList[i], string.IsNullOrEmpty(cursor) ? null : Path.ChangeExtension(cursor, ".png"));
+                var image = string.IsNullOrEmpty(cursor) ? null : Path.ChangeExtension(cursor, ".png");
+                SetImage(CursorList[i], File.Exists(image) ? image : null);
             }
         }
 
