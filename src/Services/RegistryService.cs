@@ -14,6 +14,7 @@ namespace CydeTra.Services
         private const string SettingsKey = @"Software\CydeTra";
         private const string RunKey = @"Software\Microsoft\Windows\CurrentVersion\Run";
         private const string CursorsKey = @"Control Panel\Cursors";
+        private static readonly PropertyInfo[] Settings = typeof(SettingsApp).GetProperties(BindingFlags.Public | BindingFlags.Static);
 
         /// <summary>
         /// Loads each SettingsApp value that is stored; the others stay as they are.
@@ -22,7 +23,7 @@ namespace CydeTra.Services
         {
             using (var key = Registry.CurrentUser.OpenSubKey(SettingsKey))
             {
-                foreach (var setting in typeof(SettingsApp).GetProperties(BindingFlags.Public | BindingFlags.Static))
+                foreach (var setting in Settings)
                 {
                     if (key?.GetValue(setting.Name) is string value)
                     {
@@ -41,7 +42,7 @@ namespace CydeTra.Services
         {
             using (var key = Registry.CurrentUser.CreateSubKey(SettingsKey))
             {
-                foreach (var setting in typeof(SettingsApp).GetProperties(BindingFlags.Public | BindingFlags.Static))
+                foreach (var setting in Settings)
                 {
                     key.SetValue(setting.Name, Convert.ToString(setting.GetValue(null)));
                 }
