@@ -7,9 +7,8 @@ using CommonServiceLocator;
 using CydeTra.Services;
 using CydeTra.Services.Sockets;
 using CydeTra.ViewModel;
+using System;
 using System.Collections.Generic;
-using System.Diagnostics;
-using System.Linq;
 using System.Net;
 using System.Threading;
 using System.Windows;
@@ -33,16 +32,18 @@ namespace CydeTra
             _instanceMutex = new Mutex(true, "CydeTra.SingleInstance", out bool isFirstInstance);
             if (!isFirstInstance)
             {
-                var current = Process.GetCurrentProcess();
-                var running = Process.GetProcessesByName(current.ProcessName).FirstOrDefault(process => process.Id != current.Id);
-                if (running != null)
+                // MainWindow's title finds it even while it is hidden in the tray.
+                IntPtr window = UnsafeNative.FindWindow(null, "CydeTra");
+                if (window != IntPtr.Zero)
                 {
-                    UnsafeNative.SendMessage(running.MainWindowHandle, string.Join(" ", e.Args));
+                    UnsafeNative.SendMessage(window, string.Join(" ", e.Args));
                 }
                 Shutdown();
                 return;
             }
             base.OnStartup(e);
+            // App.xaml's resources are made at their first lookup: the locator sets ServiceLocator's provider.
+            FindResource("Locator");
 
             _server = new WebSocketServer(IPAddress.Loopback, SocketPort);
             _server.AddWebSocketService(SocketPath, () => new MyWebSocket(_server));
