@@ -119,6 +119,7 @@ namespace CydeTra.ViewModel
                     Messenger.Default.Send(new NotificationMessage("ShowFavoritePageView"));
                     IsSearch = true;
 
+                    CurrentPage = 1;
                     FilterPacks();
                 }
             }

@@ -301,6 +301,9 @@ namespace CydeTra.ViewModel
 
             _database.database.Delete<Pack>(pack.Id);
             RemoveFromCollection(pack);
+            LoadLatestPacks();
+            CollectionFilling();
+            Messenger.Default.Send(new NotificationMessage("PackUpdated"));
         }
 
         private void RemoveFromCollection(Pack PackInfo)

@@ -183,7 +183,7 @@ namespace CydeTra.ViewModel
                 registryService.SetDefaultCursor();
                 ServiceLocator.Current.GetInstance<HomeViewModel>().setDefaultCursorPack();
                 pack.IsActive = true;
-                database.Update(pack);
+                database.Execute("UPDATE packs SET IsActive=1 WHERE Id=?", pack.Id);
             }
             else if (message.Notification == "DeletePackCommand")
             {

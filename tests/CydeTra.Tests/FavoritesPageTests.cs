@@ -40,8 +40,10 @@ namespace CydeTra.Tests
             Database.database.Insert(new Models.Collection { Id = 1, Name = "Even" });
             Database.database.Insert(new Models.Collection { Id = 2, Name = "Odd" });
             var page = Locator.FavoriteCursors;
+            page.GoToPageCommand.Execute(2);
 
             page.SearchText = "PACK 1";
+            Assert.Equal(1, page.CurrentPage);
             Assert.True(page.IsSearch);
             Assert.Equal(10, page.Packs.Count);
             Assert.False(page.IsShowPagination);

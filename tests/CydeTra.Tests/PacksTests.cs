@@ -102,8 +102,9 @@ namespace CydeTra.Tests
         }
 
         [Fact]
-        public void DeletingAPackRemovesItsFolderRowAndListEntry()
+        public void DeletingAPackRemovesItsFolderRowAndListEntries()
         {
+            var favorites = Locator.FavoriteCursors;
             string folder = WritePack("a1", isFavorite: true);
             Locator.Home.RefillData(folder);
             Locator.Home.CollectionOnlyFavorites();
@@ -113,6 +114,9 @@ namespace CydeTra.Tests
             Assert.False(Directory.Exists(folder));
             Assert.Null(Database.GetPackAsync("a1"));
             Assert.Empty(Locator.Home.ViewCursorByTypeCollection);
+            Assert.Empty(favorites.Packs);
+            Assert.Empty(Locator.Home.LatestPacks);
+            Assert.Empty(Locator.Home.Collections);
         }
 
         [Fact]
