@@ -61,7 +61,7 @@ namespace CydeTra.ViewModel
         public void EditCydeTra(CursorInfo cursorInfo)
         {
             _cursorInfo = cursorInfo;
-            Name = cursorInfo?.Pack.Name;
+            Name = cursorInfo?.Pack.Name ?? string.Empty;
             for (int i = 0; i < Roles.Length; i++)
             {
                 var cursor = cursorInfo?.Pack.Cursors?.Normal == null ? null : (string)Roles[i].GetValue(cursorInfo.Pack.Cursors.Normal);
@@ -123,18 +123,22 @@ namespace CydeTra.ViewModel
                     File.Copy(image, png, true);
                 }
                 string cursor = folder + Roles[i].Name + ".cur";
+                // The arrow and hand keep the pack's hotspots; the other roles click at 0,0.
+                bool arrow = Roles[i].Name == nameof(CursorType.Arrow), hand = Roles[i].Name == nameof(CursorType.Hand);
+                int offsetX = arrow ? pack.arrowOffsetX : hand ? pack.pointerOffsetX : 0;
+                int offsetY = arrow ? pack.arrowOffsetY : hand ? pack.pointerOffsetY : 0;
                 // CreateCursor refuses an image that is not a square PNG: that role stays the system's.
-                if (!CreateCursor.Create(png, cursor, "0,0", 0, 0))
+                if (!CreateCursor.Create(png, cursor, $"{offsetX},{offsetY}", offsetX, offsetY))
                 {
                     continue;
                 }
                 Roles[i].SetValue(pack.Cursors.Normal, cursor);
 
-                if (Roles[i].Name == nameof(CursorType.Arrow))
+                if (arrow)
                 {
                     pack.arrow = png;
                 }
-                else if (Roles[i].Name == nameof(CursorType.Hand))
+                else if (hand)
                 {
                     pack.pointer = png;
                 }

@@ -15,7 +15,7 @@ namespace CydeTra.Services.CursorCreator
             try
             {
                 // Lấy ảnh từ đường dẫn input
-                var img = new PngBitmapDecoder(new Uri(input), BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default).Frames.First();
+                var img = new PngBitmapDecoder(new Uri(input), BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.OnLoad).Frames.First();
                 var sizes = new List<int>() { 24, 32, 48, 56, 64, 72, 80, 88, 96, 104, 112, 120, 128, 136, 144, 152, 160, 176, 184, 192 };
                 var hot_spots2 = hot_spots.Split(',').Select(s => Double.Parse(s, NumberFormatInfo.InvariantInfo));
                 var hots = hot_spots2.Zip(hot_spots2.Skip(1), (x, y) => new Point(Convert.ToInt32(x), Convert.ToInt32(y)));
