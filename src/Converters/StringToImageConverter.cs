@@ -18,14 +18,14 @@ namespace CydeTra.Converters
                 bitmapImage.UriCachePolicy = new RequestCachePolicy(RequestCacheLevel.BypassCache);
                 bitmapImage.CacheOption = BitmapCacheOption.OnLoad;
                 bitmapImage.CreateOptions = BitmapCreateOptions.IgnoreImageCache;
-                bitmapImage.UriSource = new Uri(!string.IsNullOrEmpty(value.ToString()) ? value.ToString()
-                    : "/Assets/default-cursor-hand-pointer.png");
+                bitmapImage.UriSource = new Uri(!string.IsNullOrEmpty(value?.ToString()) ? value.ToString()
+                    : "pack://application:,,,/Assets/default-cursor-hand-pointer.png");
                 bitmapImage.EndInit();
                 return bitmapImage;
             }
             catch
             {
-                return string.IsNullOrEmpty(value?.ToString()) ? "/Assets/default-cursor-hand-pointer.png" : value.ToString();
+                return string.IsNullOrEmpty(value?.ToString()) ? "pack://application:,,,/Assets/default-cursor-hand-pointer.png" : value.ToString();
             }
         }
 
