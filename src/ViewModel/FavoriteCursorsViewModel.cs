@@ -114,10 +114,13 @@ namespace CydeTra.ViewModel
             get { return _searchText; }
             set
             {
-                if(Set(ref _searchText, value) && !String.IsNullOrEmpty(_searchText))
+                if(Set(ref _searchText, value))
                 {
-                    Messenger.Default.Send(new NotificationMessage("ShowFavoritePageView"));
-                    IsSearch = true;
+                    if (!String.IsNullOrEmpty(_searchText))
+                    {
+                        Messenger.Default.Send(new NotificationMessage("ShowFavoritePageView"));
+                        IsSearch = true;
+                    }
 
                     CurrentPage = 1;
                     FilterPacks();
@@ -194,7 +197,7 @@ namespace CydeTra.ViewModel
 
         private void FilterPacks()
         {
-            var filteredPacks = _database.database.Table<Pack>().AsQueryable();
+            var filteredPacks = _database.database.Table<Pack>().Where(pack => pack.IsFavorite).AsQueryable();
 
             if (!string.IsNullOrEmpty(SearchText))
             {
@@ -243,7 +246,7 @@ namespace CydeTra.ViewModel
 
         private void CalculateTotalPages()
         {
-            int totalProducts = _database.database.Table<Pack>().Count();
+            int totalProducts = _database.database.Table<Pack>().Count(pack => pack.IsFavorite);
             TotalPages = (int)Math.Ceiling((double)totalProducts / _itemsPerPage);
         }
         private void LoadCollections()

@@ -8,7 +8,7 @@ namespace CydeTra.Tests
         [Fact]
         public void PagesOfEighteenWithNextPreviousAndGoTo()
         {
-            InsertPacks(20);
+            InsertPacks(20, isFavorite: i => true);
             var page = Locator.FavoriteCursors;
 
             Assert.Equal(2, page.TotalPages);
@@ -36,7 +36,7 @@ namespace CydeTra.Tests
         [Fact]
         public void SearchCollectionFilterSortAndClear()
         {
-            InsertPacks(20, collectionOf: i => i % 2 == 0 ? 1 : 2);
+            InsertPacks(20, collectionOf: i => i % 2 == 0 ? 1 : 2, isFavorite: i => true);
             Database.database.Insert(new Models.Collection { Id = 1, Name = "Even" });
             Database.database.Insert(new Models.Collection { Id = 2, Name = "Odd" });
             var page = Locator.FavoriteCursors;

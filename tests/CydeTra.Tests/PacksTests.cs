@@ -17,7 +17,7 @@ namespace CydeTra.Tests
             var favorites = Locator.FavoriteCursors;
             var notifications = new List<string>();
             Messenger.Default.Register<NotificationMessage>(this, message => notifications.Add(message.Notification));
-            string folder = WritePack("a1", collectionId: 0, url: "https://legacy-host.example/a1");
+            string folder = WritePack("a1", collectionId: 0, url: "https://legacy-host.example/a1", isFavorite: true);
 
             Locator.Home.RefillData(folder);
 
@@ -77,6 +77,7 @@ namespace CydeTra.Tests
             InsertPacks(2);
             var favorites = Locator.FavoriteCursors;
             var pack = Locator.Home.LatestPacks[0];
+            Assert.Empty(favorites.Packs);
 
             Locator.Home.SetFavoriteCursorCommand.Execute(pack);
             Assert.True(Database.GetPackAsync(pack.Id).IsFavorite);
