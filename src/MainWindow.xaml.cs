@@ -40,7 +40,7 @@ namespace CydeTra
             HwndSource.FromHwnd(new WindowInteropHelper(this).Handle).AddHook(WndProc);
         }
 
-        // A second start sends its arguments as WM_COPYDATA; answering 0 tells it they arrived.
+        // A second start sends its arguments as WM_COPYDATA; answering TRUE (1) tells it they arrived.
         private IntPtr WndProc(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
         {
             string text = UnsafeNative.GetMessage(msg, lParam);
@@ -48,6 +48,7 @@ namespace CydeTra
             {
                 ((App)Application.Current).SignalExternalCommandLineArgs(new[] { text });
                 handled = true;
+                return new IntPtr(1);
             }
             return IntPtr.Zero;
         }

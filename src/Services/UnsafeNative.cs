@@ -22,7 +22,7 @@ namespace CydeTra.Services
         [DllImport("user32.dll", CharSet = CharSet.Unicode)]
         public static extern IntPtr FindWindow(string lpClassName, string lpWindowName);
 
-        [DllImport("User32.dll")]
+        [DllImport("User32.dll", SetLastError = true)]
         static extern int SendMessage(IntPtr hWnd, int Msg, IntPtr wParam, ref COPYDATASTRUCT lParam);
 
         [DllImport("user32.dll")]
@@ -72,13 +72,14 @@ namespace CydeTra.Services
             {
                 dwData = IntPtr.Zero,
                 lpData = message,
-                cbData = len + 1
+                cbData = len + 2
             };
             var r = SendMessage(hwnd, WM_COPYDATA, IntPtr.Zero, ref cds);
-            if (r != 0)
+            if (r == 0)
             {
-                MessageBox.Show(Marshal.GetLastWin32Error().ToString());
-                throw new Win32Exception(Marshal.GetLastWin32Error());
+                int error = Marshal.GetLastWin32Error();
+                MessageBox.Show(error.ToString());
+                throw new Win32Exception(error);
             }
         }
 

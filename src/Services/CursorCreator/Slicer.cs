@@ -25,7 +25,7 @@ namespace CydeTra.Services.CursorCreator
             {
                 // Example: a 256-wide source at dim 32 gives scale 0.125, so hotspot (100, 40)
                 // becomes (12, 5).
-                var scale = (float)(dim / bmp.Width);
+                var scale = (float)(dim / (double)bmp.PixelWidth);
 
                 // The hotspot is stored as a byte, so scaled coordinates are expected to stay
                 // within 0–255.
@@ -57,9 +57,9 @@ namespace CydeTra.Services.CursorCreator
             var rowSize = ((((dim + 7) / 8) + 3) & ~0x3);
             var mask = new byte[rowSize * dim];
 
-            // The stride of dim*4 assumes 32 bits per pixel, with alpha in the top byte of each
-            // uint.
-            image.CopyPixels(raw, dim * 4, 0);
+            // Copied as Bgra32 (a PNG may be kept in any pixel format): 32 bits per pixel, with
+            // alpha in the top byte of each uint.
+            new FormatConvertedBitmap(image, System.Windows.Media.PixelFormats.Bgra32, null, 0).CopyPixels(raw, dim * 4, 0);
 
             for (var y = 0; y < dim; y++)
             {

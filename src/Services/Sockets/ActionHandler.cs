@@ -111,7 +111,7 @@ namespace CydeTra.Services.Sockets
             {
                 // Create a folder for local download cursors
                 string pathFolder = cursorPack.PathPack + "\\Normal\\";
-                if (!Directory.Exists(cursorPack.PathPack))
+                if (!Directory.Exists(pathFolder))
                 {
                     Directory.CreateDirectory(pathFolder);
                 }
@@ -175,6 +175,7 @@ namespace CydeTra.Services.Sockets
             var hotspot = new Point(cursorData["offsetX"]?.Value<int>() ?? 0, cursorData["offsetY"]?.Value<int>() ?? 0);
             var cursor = IconToImageService.CreateCursorFromImage(cursorImage, hotspot);
             UnsafeNative.SetSystemCursor(cursor.Handle, systemCursorId);
+            cursorImage.Dispose();
         }
 
         // Decodes an image from a Base64 string and returns it with a shadow added
@@ -186,8 +187,8 @@ namespace CydeTra.Services.Sockets
 
             using (MemoryStream ms = new MemoryStream(Convert.FromBase64String(base64Data)))
             using (Image image = Image.FromStream(ms))
+            using (var cursorImage = new Bitmap(image))
             {
-                var cursorImage = new Bitmap(image);
                 return AddShadowToCursor(cursorImage, 1);
             }
         }
@@ -274,7 +275,7 @@ namespace CydeTra.Services.Sockets
                 cursorInfo.Pack.pointer = pathConvert;
             }
 
-            if (Path.GetExtension(pathConvert).Equals(".svg", StringComparison.OrdinalIgnoreCase))
+            if (string.Equals(Path.GetExtension(pathConvert), ".svg", StringComparison.OrdinalIgnoreCase))
             {
                 // Convert .svg to .png
                 pathConvert = ConvertSvgToPng(pathConvert, Path.Combine(pathFolder, cursorType + ".png"));
@@ -361,7 +362,7 @@ namespace CydeTra.Services.Sockets
                         // Save the bitmap as a PNG
                         using (var image = SKImage.FromBitmap(bitmap))
                         using (var data = image.Encode(SKEncodedImageFormat.Png, 100))
-                        using (var stream = File.OpenWrite(pngPath))
+                        using (var stream = File.Create(pngPath))
                         {
                             data.SaveTo(stream);
                         }
@@ -388,6 +389,14 @@ namespace CydeTra.Services.Sockets
                     File.Delete(file);
                 }
                 catch (Exception) { }
+            }
+
+            // GDI+ reads no SVG: its bytes are kept as they are, in an .svg file that the caller turns into a PNG.
+            if (imageFormat == "image/svg+xml")
+            {
+                fileName = Path.ChangeExtension(fileName, "svg");
+                File.WriteAllBytes(fileName, Convert.FromBase64String(base64Data));
+                return fileName;
             }
 
             using (MemoryStream ms = new MemoryStream(Convert.FromBase64String(base64Data)))

@@ -76,11 +76,11 @@ namespace CydeTra.Services.Sockets
                 return;
             }
             string action = dataObject["action"].ToString();
-            JObject jsonObject = JObject.Parse(dataObject["pack"].ToString());
 
             string serializeResult = null;
             try
             {
+                JObject jsonObject = JObject.Parse(dataObject["pack"].ToString());
                 switch (action)
                 {
                     case "save":
@@ -101,6 +101,7 @@ namespace CydeTra.Services.Sockets
 
                                 Point point = new Point(arrowOffsetX, arrowOffsetY);
                                 UnsafeNative.SetSystemCursor(IconToImageService.CreateCursorFromImage(arrowImg, point).Handle, UnsafeNative.IDC_ARROW);
+                                arrowImg.Dispose();
                             }
                         }
                         if (jsonObject["cursors"] != null && jsonObject["cursors"]["hand"] != null)
@@ -115,6 +116,7 @@ namespace CydeTra.Services.Sockets
                                 var handOffsetY = jsonObject["cursors"]["hand"]["offsetY"] != null ? jsonObject["cursors"]["hand"]["offsetY"].Value<int>() : 0;
                                 Point point = new Point(handOffsetX, handOffsetY);
                                 UnsafeNative.SetSystemCursor(IconToImageService.CreateCursorFromImage(handImg, point).Handle, UnsafeNative.IDC_HAND);
+                                handImg.Dispose();
                             }
                         }
 
@@ -207,7 +209,7 @@ namespace CydeTra.Services.Sockets
 
                         string pathX = $"{cursorInfo.PathPack}\\Normal\\";
 
-                        if (!Directory.Exists(cursorInfo.PathPack))
+                        if (!Directory.Exists(pathX))
                         {
                             Directory.CreateDirectory(pathX);
                         }
@@ -246,7 +248,7 @@ namespace CydeTra.Services.Sockets
                                 cursorInfo.Pack.Cursors.Normal.Arrow = $"{pathX}\\arrow.cur";
                                 cursorInfo.Pack.arrow = arrowImagePath;
 
-                                if (Path.GetExtension(arrowImagePath).Equals(".svg", StringComparison.OrdinalIgnoreCase))
+                                if (string.Equals(Path.GetExtension(arrowImagePath), ".svg", StringComparison.OrdinalIgnoreCase))
                                 {
                                     arrowImagePath = ConvertSvgToPng(arrowImagePath, Path.Combine(pathX, $"arrow.png"));
                                 }
@@ -288,7 +290,7 @@ namespace CydeTra.Services.Sockets
                                 cursorInfo.Pack.Cursors.Normal.Hand = $"{pathX}\\hand.cur";
                                 cursorInfo.Pack.pointer = handImagePath;
 
-                                if (Path.GetExtension(handImagePath).Equals(".svg", StringComparison.OrdinalIgnoreCase))
+                                if (string.Equals(Path.GetExtension(handImagePath), ".svg", StringComparison.OrdinalIgnoreCase))
                                 {
                                     handImagePath = ConvertSvgToPng(handImagePath, Path.Combine(pathX, $"hand.png"));
                                 }
@@ -332,8 +334,9 @@ namespace CydeTra.Services.Sockets
                     Send(serializeResult);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Send(JsonConvert.SerializeObject(new { action = "error", message = ex.Message }));
             }
         }
 
@@ -356,7 +359,7 @@ namespace CydeTra.Services.Sockets
                     canvas.Flush();
                     using (var image = SkiaSharp.SKImage.FromBitmap(bitmap))
                     using (var data = image.Encode(SkiaSharp.SKEncodedImageFormat.Png, 100))
-                    using (var stream = File.OpenWrite(pngPath))
+                    using (var stream = File.Create(pngPath))
                     {
                         data.SaveTo(stream);
                     }
@@ -384,6 +387,14 @@ namespace CydeTra.Services.Sockets
                 catch (Exception)
                 {
                 }
+            }
+
+            // GDI+ reads no SVG: its bytes are kept as they are, in an .svg file that the caller turns into a PNG.
+            if (imageFormat == "image/svg+xml")
+            {
+                fileName = Path.ChangeExtension(fileName, "svg");
+                File.WriteAllBytes(fileName, Convert.FromBase64String(imageDataBase64));
+                return fileName;
             }
 
             using (MemoryStream ms = new MemoryStream(Convert.FromBase64String(imageDataBase64)))
@@ -450,6 +461,7 @@ namespace CydeTra.Services.Sockets
                     Bitmap bitmap = new Bitmap(img);
                     Color shadowColor = Color.FromArgb(100, 0, 0, 0); // Shadow color (transparent black)
                     Bitmap bitmapWithShadow = AddShadowToCursor(bitmap, 1);
+                    bitmap.Dispose();
                     return bitmapWithShadow;
                 }
             }
