@@ -270,7 +270,7 @@ namespace CydeTra.ViewModel
             Application.Current.MainWindow.WindowStartupLocation = WindowStartupLocation.CenterScreen;
             Application.Current.MainWindow.Width = 960;
             // WindowStartupLocation counts only before the first Show: a shown window is centred here.
-            Application.Current.MainWindow.Left = SystemParameters.WorkArea.Left + (SystemParameters.WorkArea.Width - 960) / 2;
+            Application.Current.MainWindow.Left = SystemParameters.WorkArea.Left + (SystemParameters.WorkArea.Width - Application.Current.MainWindow.Width) / 2;
             Application.Current.MainWindow.Top = SystemParameters.WorkArea.Top + (SystemParameters.WorkArea.Height - Application.Current.MainWindow.Height) / 2;
         }
 
