@@ -28,8 +28,8 @@ namespace CydeTra.Services.Sockets
         {
             ResetSystemCursors();
 
-            SetCydeTra(data["cursors"]["arrow"], "arrow", 32512);
-            SetCydeTra(data["cursors"]["hand"], "hand", 32649);
+            SetCydeTra(data["cursors"]["arrow"], "arrow", UnsafeNative.IDC_ARROW);
+            SetCydeTra(data["cursors"]["hand"], "hand", UnsafeNative.IDC_HAND);
 
             return JsonConvert.SerializeObject(new { action = "set", message = "Set action handled successfully" });
         }
