@@ -29,7 +29,7 @@ namespace CydeTra.Services
         /// <summary>
         /// The collection with that id, or null.
         /// </summary>
-        public Collection GetCollectionAsync(int id)
+        public Collection GetCollection(int id)
         {
             return database.Find<Collection>(id);
         }
@@ -37,7 +37,7 @@ namespace CydeTra.Services
         /// <summary>
         /// The pack with that id, or null.
         /// </summary>
-        public Pack GetPackAsync(string id)
+        public Pack GetPack(string id)
         {
             return database.Find<Pack>(id);
         }

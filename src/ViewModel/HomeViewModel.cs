@@ -209,7 +209,7 @@ namespace CydeTra.ViewModel
                     pack.Pack.Collection.Id = 9999999;
                 }
 
-                var collection = _database.GetCollectionAsync(pack.Pack.Collection.Id);
+                var collection = _database.GetCollection(pack.Pack.Collection.Id);
                 if (collection == null)
                 {
                     _database.database.Insert(new Collection
@@ -230,7 +230,7 @@ namespace CydeTra.ViewModel
                     _database.database.Update(collection);
                 }
 
-                var packFind = _database.GetPackAsync(pack.Pack.Id);
+                var packFind = _database.GetPack(pack.Pack.Id);
 
                 if (packFind == null)
                 {

@@ -147,7 +147,7 @@ namespace CydeTra.ViewModel
             storageService.CreateCustomPackToDirectory(_cursorInfo);
 
             var database = ServiceLocator.Current.GetInstance<CCDataBase>();
-            Pack stored = database.GetPackAsync(pack.Id);
+            Pack stored = database.GetPack(pack.Id);
             if (stored != null)
             {
                 stored.Name = pack.Name;

@@ -21,11 +21,11 @@ namespace CydeTra.Tests
 
             Locator.Home.RefillData(folder);
 
-            Pack pack = Database.GetPackAsync("a1");
+            Pack pack = Database.GetPack("a1");
             Assert.Equal(9999999, pack.CollectionId);
             Assert.Equal("https://current-host.example/a1", pack.Url);
             Assert.Equal(folder, pack.Path);
-            Assert.Equal("https://current-host.example/a1", Database.GetCollectionAsync(9999999).Url);
+            Assert.Equal("https://current-host.example/a1", Database.GetCollection(9999999).Url);
             Assert.Contains("PackUpdated", notifications);
             Assert.Equal("a1", Assert.Single(Locator.Home.LatestPacks).Id);
             Assert.Equal(9999999, Assert.Single(Locator.Home.Collections).Id);
@@ -37,11 +37,11 @@ namespace CydeTra.Tests
         {
             string folder = WritePack("a1");
             Locator.Home.RefillData(folder);
-            var firstUpdate = Database.GetCollectionAsync(1).UpdatedTime;
+            var firstUpdate = Database.GetCollection(1).UpdatedTime;
 
             Locator.Home.RefillData(folder);
 
-            Assert.True(Database.GetCollectionAsync(1).UpdatedTime > firstUpdate);
+            Assert.True(Database.GetCollection(1).UpdatedTime > firstUpdate);
             Assert.Equal(1, Database.database.Table<Pack>().Count());
         }
 
@@ -80,10 +80,10 @@ namespace CydeTra.Tests
             Assert.Empty(favorites.Packs);
 
             Locator.Home.SetFavoriteCursorCommand.Execute(pack);
-            Assert.True(Database.GetPackAsync(pack.Id).IsFavorite);
+            Assert.True(Database.GetPack(pack.Id).IsFavorite);
 
             Locator.Home.SetFavoriteCursorCommand.Execute(pack);
-            Assert.False(Database.GetPackAsync(pack.Id).IsFavorite);
+            Assert.False(Database.GetPack(pack.Id).IsFavorite);
             Assert.DoesNotContain(favorites.Packs, item => item.Id == pack.Id);
 
             Locator.Home.SetFavoriteCursorCommand.Execute(pack);
@@ -113,7 +113,7 @@ namespace CydeTra.Tests
             Locator.Home.DeleteCursorCommand.Execute(Locator.Home.ViewCursorByTypeCollection[0].Packs[0]);
 
             Assert.False(Directory.Exists(folder));
-            Assert.Null(Database.GetPackAsync("a1"));
+            Assert.Null(Database.GetPack("a1"));
             Assert.Empty(Locator.Home.ViewCursorByTypeCollection);
             Assert.Empty(favorites.Packs);
             Assert.Empty(Locator.Home.LatestPacks);

@@ -92,7 +92,7 @@ namespace CydeTra.Tests
             {
                 Assert.Equal(15, key.GetValueNames().Count(name => (string)key.GetValue(name) == ""));
             }
-            Assert.False(Database.GetPackAsync("a1").IsActive);
+            Assert.False(Database.GetPack("a1").IsActive);
         }
 
         [Fact]

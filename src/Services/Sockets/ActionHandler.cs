@@ -133,7 +133,7 @@ namespace CydeTra.Services.Sockets
                 mainViewModel.OpenHomePage();
                 mainViewModel.ContentWorkArea = new HomeView();
 
-                Pack pack = _database.GetPackAsync(cursorPack.Pack.Id);
+                Pack pack = _database.GetPack(cursorPack.Pack.Id);
                 if (pack == null)
                 {
                     HomeViewModel viewModel = ServiceLocator.Current.GetInstance<HomeViewModel>();

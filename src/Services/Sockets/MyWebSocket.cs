@@ -310,7 +310,7 @@ namespace CydeTra.Services.Sockets
                             vm.OpenHomePage();
                             vm.ContentWorkArea = new HomeView();
 
-                            var isExitsIcon = _database.GetPackAsync(cursorInfo.Pack.Id);
+                            var isExitsIcon = _database.GetPack(cursorInfo.Pack.Id);
                             if (isExitsIcon == null)
                                 ServiceLocator.Current.GetInstance<HomeViewModel>().RefillData(cursorInfo.PathPack);
                             else
