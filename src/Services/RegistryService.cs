@@ -19,7 +19,7 @@ namespace CydeTra.Services
         /// <summary>
         /// Loads each SettingsApp value that is stored; the others stay as they are.
         /// </summary>
-        public void ReadAllToRegistry()
+        public void ReadAllFromRegistry()
         {
             using (var key = Registry.CurrentUser.OpenSubKey(SettingsKey))
             {

@@ -159,7 +159,7 @@ namespace CydeTra.ViewModel
             OpenLinkWebSiteCommand   = new RelayCommand(() => OpenUrl("https://cursors.example/"));
             MinimizeWindowCommand    = new RelayCommand(MinimizeWindow);
 
-            registryService.ReadAllToRegistry();
+            registryService.ReadAllFromRegistry();
 
             if (SettingsApp.NameApplication == null) registryService.WriteAllStartupToRegistry();
             registryService.RegisterInStartup(SettingsApp.IsRunAtWindows);

@@ -22,14 +22,14 @@ namespace CydeTra.Tests
         public void FirstStartStoresTheDefaultsThatLaterStartsRead()
         {
             SettingsApp.NameApplication = null;
-            registry.ReadAllToRegistry();
+            registry.ReadAllFromRegistry();
             Assert.Null(SettingsApp.NameApplication);
 
             registry.WriteAllStartupToRegistry();
             SettingsApp.NameApplication = null;
             SettingsApp.Language = Languages.Germany;
             SettingsApp.IsRunAtWindows = false;
-            registry.ReadAllToRegistry();
+            registry.ReadAllFromRegistry();
 
             Assert.Equal("CydeTra", SettingsApp.NameApplication);
             Assert.Equal(Languages.English, SettingsApp.Language);
@@ -46,7 +46,7 @@ namespace CydeTra.Tests
             registry.WriteAllToRegistry();
 
             new SettingsApp();
-            registry.ReadAllToRegistry();
+            registry.ReadAllFromRegistry();
             new MultilingualService(SettingsApp.Language);
 
             Assert.True(SettingsApp.IsUnsubscribeFromNotifications);
