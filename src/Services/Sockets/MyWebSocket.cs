@@ -207,11 +207,11 @@ namespace CydeTra.Services.Sockets
                         if (string.IsNullOrEmpty(name))
                             cursorInfo.Pack.Name = $"CydeTra Creator #{packNum}";
 
-                        string pathX = $"{cursorInfo.PathPack}\\Normal\\";
+                        string normalFolder = $"{cursorInfo.PathPack}\\Normal\\";
 
-                        if (!Directory.Exists(pathX))
+                        if (!Directory.Exists(normalFolder))
                         {
-                            Directory.CreateDirectory(pathX);
+                            Directory.CreateDirectory(normalFolder);
                         }
                         if (jsonObject["cursors"] != null && jsonObject["cursors"]["arrow"] != null)
                         {
@@ -219,7 +219,7 @@ namespace CydeTra.Services.Sockets
                             if (arrowImage != null)
                             {
                                 var arrowImageString = arrowImage.ToString();
-                                string arrowFileName = Path.Combine(pathX, $"arrow");
+                                string arrowFileName = Path.Combine(normalFolder, $"arrow");
                                 string arrowImagePath = null;
 
                                 // Determine the type of image source
@@ -237,7 +237,7 @@ namespace CydeTra.Services.Sockets
                                         {
                                             throw new ArgumentException("Unsupported image type.");
                                         }
-                                        arrowFileName = $"{pathX}arrow.{arrowExtension}";
+                                        arrowFileName = $"{normalFolder}arrow.{arrowExtension}";
                                         arrowImagePath = SaveImageAndGetPath(arrowImageString, arrowFileName);
                                         break;
                                 }
@@ -245,14 +245,14 @@ namespace CydeTra.Services.Sockets
                                 var arrowOffsetY = jsonObject["cursors"]["arrow"]["offsetY"] != null ? jsonObject["cursors"]["arrow"]["offsetY"].Value<int>() : 0;
                                 cursorInfo.Pack.arrowOffsetX = arrowOffsetX;
                                 cursorInfo.Pack.arrowOffsetY = arrowOffsetY;
-                                cursorInfo.Pack.Cursors.Normal.Arrow = $"{pathX}\\arrow.cur";
+                                cursorInfo.Pack.Cursors.Normal.Arrow = $"{normalFolder}\\arrow.cur";
                                 cursorInfo.Pack.arrow = arrowImagePath;
 
                                 if (string.Equals(Path.GetExtension(arrowImagePath), ".svg", StringComparison.OrdinalIgnoreCase))
                                 {
-                                    arrowImagePath = ConvertSvgToPng(arrowImagePath, Path.Combine(pathX, $"arrow.png"));
+                                    arrowImagePath = ConvertSvgToPng(arrowImagePath, Path.Combine(normalFolder, $"arrow.png"));
                                 }
-                                CursorCreator.CreateCursor.Create(arrowImagePath, $"{pathX}\\arrow.cur", $"{arrowOffsetX},{arrowOffsetY}", arrowOffsetX, arrowOffsetY);
+                                CursorCreator.CreateCursor.Create(arrowImagePath, $"{normalFolder}\\arrow.cur", $"{arrowOffsetX},{arrowOffsetY}", arrowOffsetX, arrowOffsetY);
                             }
                         }
 
@@ -262,7 +262,7 @@ namespace CydeTra.Services.Sockets
                             if (handImage != null)
                             {
                                 var handImageString = handImage.ToString();
-                                string handFileName = Path.Combine(pathX, $"hand");
+                                string handFileName = Path.Combine(normalFolder, $"hand");
                                 string handImagePath = "";
                                 var handOffsetX = jsonObject["cursors"]["hand"]["offsetX"] != null ? jsonObject["cursors"]["hand"]["offsetX"].Value<int>() : 0;
                                 var handOffsetY = jsonObject["cursors"]["hand"]["offsetY"] != null ? jsonObject["cursors"]["hand"]["offsetY"].Value<int>() : 0;
@@ -280,22 +280,22 @@ namespace CydeTra.Services.Sockets
                                         {
                                             throw new ArgumentException("Unsupported image type.");
                                         }
-                                        handFileName = $"{pathX}hand.{handExtension}";
+                                        handFileName = $"{normalFolder}hand.{handExtension}";
                                         handImagePath = SaveImageAndGetPath(handImageString, handFileName);
                                         break;
                                 }
 
                                 cursorInfo.Pack.pointerOffsetX = handOffsetX;
                                 cursorInfo.Pack.pointerOffsetY = handOffsetY;
-                                cursorInfo.Pack.Cursors.Normal.Hand = $"{pathX}\\hand.cur";
+                                cursorInfo.Pack.Cursors.Normal.Hand = $"{normalFolder}\\hand.cur";
                                 cursorInfo.Pack.pointer = handImagePath;
 
                                 if (string.Equals(Path.GetExtension(handImagePath), ".svg", StringComparison.OrdinalIgnoreCase))
                                 {
-                                    handImagePath = ConvertSvgToPng(handImagePath, Path.Combine(pathX, $"hand.png"));
+                                    handImagePath = ConvertSvgToPng(handImagePath, Path.Combine(normalFolder, $"hand.png"));
                                 }
 
-                                CursorCreator.CreateCursor.Create(handImagePath, $"{pathX}\\hand.cur", $"{handOffsetX},{handOffsetY}", handOffsetX, handOffsetY);
+                                CursorCreator.CreateCursor.Create(handImagePath, $"{normalFolder}\\hand.cur", $"{handOffsetX},{handOffsetY}", handOffsetX, handOffsetY);
                             }
                         }
 
@@ -310,13 +310,13 @@ namespace CydeTra.Services.Sockets
                             vm.OpenHomePage();
                             vm.ContentWorkArea = new HomeView();
 
-                            var isExitsIcon = _database.GetPack(cursorInfo.Pack.Id);
-                            if (isExitsIcon == null)
+                            var storedPack = _database.GetPack(cursorInfo.Pack.Id);
+                            if (storedPack == null)
                                 ServiceLocator.Current.GetInstance<HomeViewModel>().RefillData(cursorInfo.PathPack);
                             else
                             {
-                                isExitsIcon.Name = cursorInfo.Pack.Name;
-                                _database.database.Update(isExitsIcon);
+                                storedPack.Name = cursorInfo.Pack.Name;
+                                _database.database.Update(storedPack);
                             }
                         }));
                         var packName = cursorInfo?.Pack?.Name ?? "Unknown Pack";
