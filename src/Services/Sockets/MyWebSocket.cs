@@ -459,7 +459,6 @@ namespace CydeTra.Services.Sockets
                 {
                     // Add shadow effect to image 
                     Bitmap bitmap = new Bitmap(img);
-                    Color shadowColor = Color.FromArgb(100, 0, 0, 0); // Shadow color (transparent black)
                     Bitmap bitmapWithShadow = AddShadowToCursor(bitmap, 1);
                     bitmap.Dispose();
                     return bitmapWithShadow;
