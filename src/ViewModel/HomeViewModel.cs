@@ -166,15 +166,15 @@ namespace CydeTra.ViewModel
             
             if (!pack.IsFavoritePack)
             {
-                Pack pack1 = favoritePackViewModel.Packs.ToList().ToList().FirstOrDefault(item => item.Id == pack.Id);
-                if(pack1 != null)
+                Pack listedPack = favoritePackViewModel.Packs.ToList().FirstOrDefault(item => item.Id == pack.Id);
+                if(listedPack != null)
                 {
-                    favoritePackViewModel.Packs.Remove(pack1);
+                    favoritePackViewModel.Packs.Remove(listedPack);
                 }
             } else
             {
-                Pack pack1 = favoritePackViewModel.Packs.ToList().ToList().FirstOrDefault(item => item.Id == pack.Id);
-                if (pack1 == null)
+                Pack listedPack = favoritePackViewModel.Packs.ToList().FirstOrDefault(item => item.Id == pack.Id);
+                if (listedPack == null)
                 {
                     favoritePackViewModel.Packs.Add(pack);
                 }
