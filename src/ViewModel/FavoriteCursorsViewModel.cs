@@ -246,8 +246,8 @@ namespace CydeTra.ViewModel
 
         private void CalculateTotalPages()
         {
-            int totalProducts = _database.database.Table<Pack>().Count(pack => pack.IsFavorite);
-            TotalPages = (int)Math.Ceiling((double)totalProducts / _itemsPerPage);
+            int totalPacks = _database.database.Table<Pack>().Count(pack => pack.IsFavorite);
+            TotalPages = (int)Math.Ceiling((double)totalPacks / _itemsPerPage);
         }
         private void LoadCollections()
         {
