@@ -222,7 +222,7 @@ namespace CydeTra.ViewModel
 
             filteredPacks = filteredPacks.Skip((CurrentPage - 1) * _itemsPerPage).Take(_itemsPerPage);
 
-            var packs = new ObservableCollection<Pack>(filteredPacks.ToList());
+            var packs = filteredPacks.ToList();
 
             Packs.Clear();
             foreach (var packRecord in packs)
